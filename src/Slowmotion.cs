@@ -38,8 +38,6 @@ public class Slowmotion : VTOLMOD
 		source = gameObject.AddComponent<AudioSource>();
 		source.playOnAwake = false;
 		source.loop = false;
-		// Volume is read once here, so later changes from the volume setting do not reach the
-		// source.
 		source.volume = musicVolume;
 		Debug.Log("Added audio source!");
 		StartCoroutine(LoadAudioFile());
@@ -79,6 +77,7 @@ public class Slowmotion : VTOLMOD
 	public void musicVolume_Setting(float newval)
 	{
 		musicVolume = newval;
+		source.volume = musicVolume;
 	}
 
 	IEnumerator LoadAudioFile()
@@ -133,7 +132,7 @@ public class Slowmotion : VTOLMOD
 						// speed, e.g. 100 m apart closing at 50 m/s gives time3 = 2 s. A positive
 						// result means the gap is shrinking.
 						float time = Vector3.Dot(player.transform.position - a.transform.position, (a.velocity - player.velocity).normalized);
-						float time2 = Vector3.Dot((player.transform.position - a.transform.position).normalized, a.velocity - player.velocity);
+						float time2 = (a.velocity - player.velocity).magnitude;
 						float time3 = time / time2;
 
 						// A negative or zero time3 means the actor is moving away, and zero

@@ -24,9 +24,8 @@ namespace SlowMotion.Behaviours
             // the session.
             loadConfig();
 
-            // Only the exact text "false" selects hold mode; any other value, including "False",
-            // selects toggle mode.
-            if (smToggle.Equals("false"))
+            // "false" in any case selects hold mode; any other value selects toggle mode.
+            if (smToggle.Equals("false", StringComparison.OrdinalIgnoreCase))
             {
                 CampaignEvents.MissionTickEvent.AddNonSerializedListener(this, new Action<float>(SlowMotionPress));
                 InformationManager.DisplayMessage(new InformationMessage("[Lorvitor's Simple SlowMotion] Loaded SlowMotionPress"));
@@ -91,9 +90,7 @@ namespace SlowMotion.Behaviours
 
             if (Mission.Current.InputManager.IsKeyPressed((InputKey)this.smKey))
             {
-                // The toggle state lives in this behaviour, not the scene, so it carries over into
-                // the next mission.
-                if (!slowMotion)
+                if (!Mission.Current.Scene.SlowMotionMode)
                 {
                     Mission.Current.Scene.SlowMotionMode = true;
                     slowMotion = true;
