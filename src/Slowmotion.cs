@@ -54,7 +54,7 @@ public class Slowmotion : VTOLMOD
 
 		slowSpeed_changed += slowSpeed_Setting;
 		settings.CreateCustomLabel("How fast does time go in slow motion?");
-		settings.CreateFloatSetting("(Default = 0.1)", slowSpeed_changed, slowSpeed, 0, 1, 0.1f);
+		settings.CreateFloatSetting("(Default = 0.1)", slowSpeed_changed, slowSpeed, 0.1f, 1, 0.1f);
 		settings.CreateCustomLabel("");
 
 		musicVolume_changed += musicVolume_Setting;

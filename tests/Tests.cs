@@ -118,9 +118,9 @@ public class FlightTests : HostTests
 	[Fact]
 	public void MenuValues_ChangeTimeToDie_SlowSpeed_AndVolume()
 	{
-		mod = FlightHost.Load(game, 2f, 0.3f, 0.4f);
+		mod = FlightHost.Load(game, 2f, 0f, 0.4f);
 		Assert.Equal(2f, mod.GetComponent<Slowmotion>().timeToDie);
-		Assert.Equal(0.3f, mod.GetComponent<Slowmotion>().slowSpeed);
+		Assert.Equal(0.1f, mod.GetComponent<Slowmotion>().slowSpeed);
 		Assert.Equal(0.4f, Source.volume);
 	}
 

@@ -208,7 +208,7 @@ public class Settings
 
 	public void CreateFloatSetting(string name, UnityAction<float> callback, float currentValue, float min, float max, float increment)
 	{
-		floatSettings.Add(callback);
+		floatSettings.Add(value => callback(Math.Min(Math.Max(value, min), max)));
 	}
 }
 
