@@ -124,20 +124,20 @@ public class Slowmotion : VTOLMOD
 			{
 				if (a != null)
 				{
-					bool checkTePlayerSideTho = a.team == Teams.Enemy || a.role == Actor.Roles.Missile && a.team == Teams.Enemy;
+					bool isEnemy = a.team == Teams.Enemy || a.role == Actor.Roles.Missile && a.team == Teams.Enemy;
 
-					if (checkTePlayerSideTho)
+					if (isEnemy)
 					{
-						// time is the distance along the closing direction divided by the closing
-						// speed, e.g. 100 m apart closing at 50 m/s gives time3 = 2 s. A positive
+						// timeToImpact is the distance along the closing direction divided by the
+						// closing speed, e.g. 100 m apart closing at 50 m/s gives 2 s. A positive
 						// result means the gap is shrinking.
-						float time = Vector3.Dot(player.transform.position - a.transform.position, (a.velocity - player.velocity).normalized);
-						float time2 = (a.velocity - player.velocity).magnitude;
-						float time3 = time / time2;
+						float distance = Vector3.Dot(player.transform.position - a.transform.position, (a.velocity - player.velocity).normalized);
+						float closingSpeed = (a.velocity - player.velocity).magnitude;
+						float timeToImpact = distance / closingSpeed;
 
-						// A negative or zero time3 means the actor is moving away, and zero
-						// relative velocity can make time3 NaN, which fails both tests.
-						if (time3 < timeToDie && time3 > 0)
+						// A negative or zero timeToImpact means the actor is moving away, and zero
+						// relative velocity can make timeToImpact NaN, which fails both tests.
+						if (timeToImpact < timeToDie && timeToImpact > 0)
 						{
 							aboutToDie = true;
 							break;
@@ -148,10 +148,10 @@ public class Slowmotion : VTOLMOD
 
 			// The sweep reaches as far as the aircraft travels in timeToDie seconds. Hits only
 			// count with the gear up, so landing does not trigger it.
-			Ray ray1 = new Ray(player.transform.position, player.GetComponent<Rigidbody>().velocity * timeToDie);
+			Ray ray = new Ray(player.transform.position, player.GetComponent<Rigidbody>().velocity * timeToDie);
 			RaycastHit sensor;
 
-			if (Physics.SphereCast(ray1, radius, out sensor, player.GetComponent<Rigidbody>().velocity.magnitude * timeToDie, 1) && player.GetComponentInChildren<GearAnimator>().state == GearAnimator.GearStates.Up)
+			if (Physics.SphereCast(ray, radius, out sensor, player.GetComponent<Rigidbody>().velocity.magnitude * timeToDie, 1) && player.GetComponentInChildren<GearAnimator>().state == GearAnimator.GearStates.Up)
 			{
 				aboutToDie = true;
 			}
