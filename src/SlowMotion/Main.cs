@@ -28,7 +28,7 @@ namespace SlowMotion
 
         private void AddBehaviors(CampaignGameStarter gameInitializer)
         {
-            gameInitializer.AddBehavior(new SlowMotionBehaviorB());
+            gameInitializer.AddBehavior(new SlowMotionBehavior());
         }
     }
 }

@@ -9,7 +9,7 @@ using TaleWorlds.InputSystem;
 
 namespace SlowMotion.Behaviours
 {
-    class SlowMotionBehaviorB : CampaignBehaviorBase
+    class SlowMotionBehavior : CampaignBehaviorBase
     {
         private string smToggle = "false";
         private float smFactor = 0.5f;
