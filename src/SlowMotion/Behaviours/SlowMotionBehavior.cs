@@ -55,7 +55,7 @@ namespace SlowMotion.Behaviours
 
                 // Settings are read by attribute position, not by name, so Config.xml must list
                 // toggle, factor and key in that order.
-                this.smToggle = element.Attributes[0].InnerText.ToString();
+                this.smToggle = element.Attributes[0].InnerText;
                 // A comma is turned into a dot before invariant parsing, so "0,25" and "0.25" both
                 // give 0.25.
                 this.smFactor = (float)Convert.ToDouble(element.Attributes[1].InnerText.Replace(',', '.'), CultureInfo.InvariantCulture);
